@@ -1,10 +1,10 @@
 using DG.Tweening;
 using UnityEngine;
 
-[RequireComponent(typeof(BoxHealth))]
+[RequireComponent(typeof(EnemyHealth))]
 public class ExplosionBox : MineBase
 {
-	private BoxHealth enemyHealth;
+	private EnemyHealth enemyHealth;
 	[SerializeField] private Collider2D hitbox;
 	[SerializeField] private LayerMask repulsionMask;
 	[SerializeField] private float repulsionRadius = 5;
@@ -13,7 +13,7 @@ public class ExplosionBox : MineBase
 	protected override void Awake()
 	{
 		base.Awake();
-		enemyHealth = GetComponent<BoxHealth>();
+		enemyHealth = GetComponent<EnemyHealth>();
 		enemyHealth.OnDie += OnDie;
 	}
 

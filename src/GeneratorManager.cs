@@ -47,8 +47,8 @@ public class GeneratorManager : MonoBehaviour
         // Start's own spawn below adds one death, so this makes the first spawn count as zero;
         // after that, each respawn counts as one death.
         deaths--;
-        Singleton<SoundManager>.Instance.RegisterAudio(music, AudioType.Music);
-        SceneSingleton<Toast>.sceneInstance.Show(Singleton<LocalizationService>.Instance.GetTextByKey("text_level") + " " + levelNumber);
+        ISSingleton<SoundManager>.Instance.RegisterAudio(music, AudioType.Music);
+        SceneSingleton<Toast>.sceneInstance.Show(ISSingleton<LocalizationService>.Instance.GetTextByKey("text_level") + " " + levelNumber);
 
         // A tagged object in the scene replaces the inspector reference; entrance must be set one
         // way or the other before it is used below.

@@ -29,11 +29,11 @@ public class HomeManager : MonoBehaviour
     void Start()
     {
         // Saved volumes go into the sound manager before the music is registered.
-        Singleton<SoundManager>.Instance.globalMusicVolume = GameManager.Data.settings.music;
-        Singleton<SoundManager>.Instance.globalSoundsVolume = GameManager.Data.settings.sound;
-        Singleton<SoundManager>.Instance.RegisterAudio(music, AudioType.Music);
+        ISSingleton<SoundManager>.Instance.globalMusicVolume = GameManager.Data.settings.music;
+        ISSingleton<SoundManager>.Instance.globalSoundsVolume = GameManager.Data.settings.sound;
+        ISSingleton<SoundManager>.Instance.RegisterAudio(music, AudioType.Music);
         SceneSingleton<CameraFollow>.sceneInstance.SetPosition(this.spawnPoint.position);
-        SceneSingleton<Toast>.sceneInstance.Show(Singleton<LocalizationService>.Instance.GetTextByKey(greetingTextKey));
+        SceneSingleton<Toast>.sceneInstance.Show(ISSingleton<LocalizationService>.Instance.GetTextByKey(greetingTextKey));
         OnPlayerRespawned();
     }
 

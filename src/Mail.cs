@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 /// Per-scene key/value store for passing data into a scene. The one-argument overloads use the
 /// active scene's name.
 /// </summary>
-public class Mail : Singleton<Mail>
+public class Mail : ISSingleton<Mail>
 {
     public Dictionary<string, Dictionary<string, object>> packages = new Dictionary<string, Dictionary<string, object>>();
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -56,8 +57,21 @@ public class SkinPreview : MonoBehaviour
     {
     }
 
+    /// <summary>
+    /// An unlocked skin becomes the saved choice and the player is told; a locked one is left
+    /// alone.
+    /// </summary>
     public void Select()
     {
+        if (!isEnable)
+        {
+            return;
+        }
+
+        GameManager.Data.main.skinId = skinViewData.id;
+        ISSingleton<GameManager>.Instance.Save();
+        MyAnalytics.CustomEvent(MyAnalytics.MainSkinSelected, new Dictionary<string, object> { { "skinId", skinViewData.id } });
+        Messenger.Invoke(Events.OnPlayerSkinSelected);
     }
 
     /// <summary>

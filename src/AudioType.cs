@@ -1,0 +1,8 @@
+/// <summary>
+/// Which global volume a registered audio source follows.
+/// </summary>
+public enum AudioType
+{
+    Music,
+    Sound
+}

@@ -1,0 +1,8 @@
+public interface IHealth
+{
+    int Health { get; }
+
+    void ApplyDamage(int damage, DamageType damageType);
+
+    void Die();
+}
