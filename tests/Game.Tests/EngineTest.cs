@@ -18,6 +18,9 @@ public abstract class EngineTest
         {
             if (go.transform.parent == null) UnityEngine.Object.DestroyImmediate(go);
         }
+        foreach (var axis in new[] { "Horizontal", "Vertical" }) CnControls.CnInputManager.SetAxis(axis, 0);
+        foreach (var button in new[] { "Jump", "Hands" }) CnControls.CnInputManager.SetButton(button, false);
+        Time.timeScale = 1;
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         SceneManager.AddScene("Test", () => { });
         SceneManager.LoadScene("Test");
