@@ -103,7 +103,7 @@ public static class Program
     private static void Report(int frame)
     {
         var player = UnityEngine.Object.FindObjectOfType<Player>();
-        string where = player == null ? "no player" : $"player at {player.transform.position} {player.state}";
+        string where = player == null ? "no player" : $"{player.name} at {player.transform.position} {player.state}";
         Console.WriteLine($"[{frame / 60}s] scene {SceneManager.GetActiveScene().name}, {where}");
     }
 }
