@@ -176,7 +176,11 @@ namespace UnityEngine
         private static IEnumerable<Collider2D> Queryable(int layerMask) => colliders.Where(c =>
             c.isActiveAndEnabled && (layerMask & (1 << c.gameObject.layer)) != 0 && (queriesHitTriggers || !c.isTrigger));
 
-        /// <summary>The nearest collider on the mask's layers along the ray.</summary>
+        /// <summary>
+        /// The nearest collider on the mask's layers along the ray. One met only at the ray's very end
+        /// is missed: in the engine resting bodies keep a contact gap, so a ray to the pivot of a body
+        /// standing on the ground ends above it.
+        /// </summary>
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity,
             int layerMask = DefaultRaycastLayers)
         {
@@ -186,7 +190,7 @@ namespace UnityEngine
             {
                 var b = c.bounds;
                 if (!queriesStartInColliders && Inside(b, origin)) continue;
-                if (RayBox(origin, dir, distance, b, out float t) && t < hit.distance)
+                if (RayBox(origin, dir, distance, b, out float t) && t < hit.distance && t < distance - Skin)
                 {
                     hit = new RaycastHit2D { collider = c, distance = t, point = origin + dir * t };
                 }
