@@ -14,7 +14,7 @@ public class PlayerTests : EngineTest
     {
         Scenes.Box("Floor", new Vector2(0, -0.5f), new Vector2(40, 1));
         Scenes.Box("Wall", new Vector2(6.5f, 10), new Vector2(1, 20));
-        player = Object.Instantiate(Scenes.BuildPlayerPrefab("Player"), new Vector3(0, 1), Quaternion.identity);
+        player = Object.Instantiate(Scenes.BuildPlayerPrefab("Player"));
         control = player.GetComponent<Player>();
         controller = player.GetComponent<Controller2D>();
         body = player.GetComponent<Rigidbody2D>();
