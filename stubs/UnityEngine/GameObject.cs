@@ -83,10 +83,10 @@ namespace UnityEngine
                     AddComponent(required);
                 }
             }
-            return AddComponentInternal(type, true);
+            return AddComponentInternal(type);
         }
 
-        internal Component AddComponentInternal(Type type, bool wake)
+        internal Component AddComponentInternal(Type type)
         {
             if (type.IsAbstract) throw new ArgumentException($"Cannot add abstract component {type.Name} to {name}");
             var component = (Component)Activator.CreateInstance(type, true);

@@ -174,7 +174,7 @@ namespace UnityEngine
             foreach (var c in source.components.ToArray())
             {
                 if (c is Transform || c.destroyed) continue;
-                map[c] = copy.AddComponentInternal(c.GetType(), false);
+                map[c] = copy.AddComponentInternal(c.GetType());
             }
             foreach (var child in source.transform.children.ToArray())
             {
@@ -226,7 +226,7 @@ namespace UnityEngine
 
         private static bool IsSerialized(FieldInfo f)
         {
-            if (f.IsStatic || f.IsLiteral || f.IsInitOnly || f.IsNotSerialized) return false;
+            if (f.IsStatic || f.IsLiteral || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
             if (typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
             return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
         }
