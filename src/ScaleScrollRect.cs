@@ -51,9 +51,8 @@ public class ScaleScrollRect : MonoBehaviour
     {
         var l = new List<Vector2>();
 
-        // Positions are collected last child first, so positions[i] belongs to child count-1-i
-        // while GetChild(i) is scaled.
-        for (var i = tform.childCount - 1; i >= 0; i--)
+        // In child order, so positions[i] belongs to GetChild(i), the child Update scales.
+        for (var i = 0; i < tform.childCount; i++)
         {
             l.Add(tform.GetChild(i).localPosition);
         }

@@ -477,6 +477,8 @@ namespace UnityEngine
 
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
 
+        public AnimationCurve() : this(new Keyframe[0]) { }
+
         public float Evaluate(float time)
         {
             if (keys.Length == 0) return 0;
