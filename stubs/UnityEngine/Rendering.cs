@@ -131,7 +131,7 @@ namespace UnityEngine
 
     /// <summary>
     /// Particles are emitted at the rate of the emission module while playing, or by Emit, within
-    /// the shape's radius, and move by their velocity times the simulation speed each frame.
+    /// the shape's radius; emission and movement by their velocity run at the simulation speed.
     /// </summary>
     public class ParticleSystem : Component
     {
@@ -188,7 +188,7 @@ namespace UnityEngine
             if (destroyed || !gameObject.activeInHierarchy) return;
             if (isPlaying)
             {
-                emitDebt += m_RateOverTime * deltaTime;
+                emitDebt += m_RateOverTime * deltaTime * m_SimulationSpeed;
                 int count = (int)emitDebt;
                 emitDebt -= count;
                 Emit(count);
