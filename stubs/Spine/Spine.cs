@@ -45,8 +45,6 @@ namespace Spine
     public class TrackEntry
     {
         public Animation Animation { get; internal set; }
-        public bool Loop { get; internal set; }
-        public float Delay { get; internal set; }
         public TrackEntry Next { get; internal set; }
     }
 
@@ -59,7 +57,7 @@ namespace Spine
         /// <summary>Plays at once on the track, dropping what was queued there.</summary>
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
         {
-            var entry = new TrackEntry { Animation = new Animation(animationName), Loop = loop };
+            var entry = new TrackEntry { Animation = new Animation(animationName) };
             tracks[trackIndex] = entry;
             return entry;
         }
@@ -67,7 +65,7 @@ namespace Spine
         /// <summary>Queues after the last entry of the track, or plays at once on an empty track.</summary>
         public TrackEntry AddAnimation(int trackIndex, string animationName, bool loop, float delay)
         {
-            var entry = new TrackEntry { Animation = new Animation(animationName), Loop = loop, Delay = delay };
+            var entry = new TrackEntry { Animation = new Animation(animationName) };
             var last = GetCurrent(trackIndex);
             if (last == null) tracks[trackIndex] = entry;
             else

@@ -110,12 +110,8 @@ namespace UnityEngine
 
         public void StopCoroutine(string methodName) => EngineLoop.StopCoroutines(this, methodName);
 
-        public void StopAllCoroutines() => EngineLoop.StopCoroutines(this, null);
-
         public void Invoke(string methodName, float time) => EngineLoop.AddInvoke(this, methodName, time);
 
         public void CancelInvoke(string methodName) => EngineLoop.CancelInvokes(this, methodName);
-
-        public void CancelInvoke() => EngineLoop.CancelInvokes(this, null);
     }
 }

@@ -28,7 +28,6 @@ namespace UnityEngine
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
         public Rigidbody2D rigidbody => collider.attachedRigidbody;
         public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider.gameObject;
         public Transform transform => gameObject.transform;
@@ -349,7 +348,7 @@ namespace UnityEngine
         private static void Send(Collider2D self, Collider2D other, string message, bool collision)
         {
             if (self.destroyed || !self.gameObject.activeInHierarchy) return;
-            object arg = collision ? new Collision2D { collider = other, otherCollider = self } : (object)other;
+            object arg = collision ? new Collision2D { collider = other } : (object)other;
             var targets = new List<GameObject> { self.gameObject };
             var body = self.attachedRigidbody;
             if (body != null && body.gameObject != self.gameObject) targets.Add(body.gameObject);

@@ -19,9 +19,7 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 
-        public Shader shader { get; set; }
-
-        public Material(Shader shader) { this.shader = shader; }
+        public Material(Shader shader) { }
 
         public void SetFloat(string name, float value) => floats[name] = value;
 

@@ -38,7 +38,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
         public void Invoke()
         {
             foreach (UnityAction call in calls.ToArray()) call();
@@ -49,7 +48,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
         public void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> call in calls.ToArray()) call(arg0);
@@ -61,25 +59,16 @@ namespace UnityEngine.EventSystems
 {
     public class PointerEventData { }
 
-    public interface IEventSystemHandler { }
-
-    public interface IPointerEnterHandler : IEventSystemHandler
+    public interface IPointerEnterHandler
     {
         void OnPointerEnter(PointerEventData eventData);
     }
-
-    public interface IPointerClickHandler : IEventSystemHandler
-    {
-        void OnPointerClick(PointerEventData eventData);
-    }
-
-    public abstract class UIBehaviour : MonoBehaviour { }
 }
 
 namespace UnityEngine.UI
 {
     [RequireComponent(typeof(RectTransform))]
-    public abstract class Graphic : UIBehaviour
+    public abstract class Graphic : MonoBehaviour
     {
         [SerializeField] private Color m_Color = Color.white;
 
@@ -115,7 +104,7 @@ namespace UnityEngine.UI
     }
 
     [RequireComponent(typeof(RectTransform))]
-    public class Button : UIBehaviour, IPointerClickHandler
+    public class Button : MonoBehaviour
     {
         [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
@@ -136,7 +125,7 @@ namespace UnityEngine.UI
     }
 
     [RequireComponent(typeof(RectTransform))]
-    public class ScrollRect : UIBehaviour
+    public class ScrollRect : MonoBehaviour
     {
         [SerializeField] private RectTransform m_Content;
 
