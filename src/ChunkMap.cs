@@ -14,11 +14,6 @@ public class ChunkMap
         get { return ordered; }
     }
 
-    public int Count
-    {
-        get { return ordered.Count; }
-    }
-
     /// <summary>
     /// In chunk cells; max is the largest cell used, not one past it.
     /// </summary>
@@ -39,11 +34,6 @@ public class ChunkMap
 
             return new RectInt(minX, minY, maxX - minX, maxY - minY);
         }
-    }
-
-    public bool Contains(Vector2Int cell)
-    {
-        return chunks.ContainsKey(cell);
     }
 
     public void Add(Vector2Int cell, Chunk chunk)
