@@ -52,7 +52,6 @@ namespace UnityEngine
                 Time.unscaledDeltaTime = deltaTime;
                 float scaled = deltaTime * Time.timeScale;
                 fixedAccumulator += scaled;
-                RunStarts();
                 while (fixedAccumulator >= Time.fixedDeltaTime - 1e-6)
                 {
                     fixedAccumulator -= Time.fixedDeltaTime;

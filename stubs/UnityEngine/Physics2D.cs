@@ -248,6 +248,8 @@ namespace UnityEngine
 
         private static void Simulate(float dt)
         {
+            // No script runs during the step, so which colliders are solid, and whose, holds for all of it.
+            var solids = colliders.Where(c => c.isActiveAndEnabled && !c.isTrigger).Select(c => (c, body: c.attachedRigidbody)).ToArray();
             foreach (var body in bodies.ToArray())
             {
                 if (body.destroyed || !body.gameObject.activeInHierarchy) continue;
@@ -259,29 +261,27 @@ namespace UnityEngine
                 var v = body.velocity + (gravity * body.gravityScale + body.force / body.mass) * dt;
                 body.force = Vector2.zero;
                 body.velocity = v * (1 / (1 + body.drag * dt));
-                Move(body, 0, body.velocity.x * dt);
-                Move(body, 1, body.velocity.y * dt);
+                Move(body, solids, 0, body.velocity.x * dt);
+                Move(body, solids, 1, body.velocity.y * dt);
                 if (body.angularVelocity != 0)
                     body.transform.rotation = Quaternion.Euler(0, 0, body.angularVelocity * dt) * body.transform.rotation;
             }
             SendContacts();
         }
 
-        private static bool Solid(Collider2D c) => c.isActiveAndEnabled && !c.isTrigger;
-
         /// <summary>Moves the body along one axis until its solid colliders meet another solid collider.</summary>
-        private static void Move(Rigidbody2D body, int axis, float delta)
+        private static void Move(Rigidbody2D body, (Collider2D c, Rigidbody2D body)[] solids, int axis, float delta)
         {
             if (delta == 0) return;
             float sign = Math.Sign(delta), allowed = Math.Abs(delta);
-            var own = colliders.Where(c => Solid(c) && c.attachedRigidbody == body).ToArray();
-            foreach (var a in own)
+            foreach (var a in solids)
             {
-                var A = a.bounds;
-                foreach (var b in colliders)
+                if (a.body != body) continue;
+                var A = a.c.bounds;
+                foreach (var b in solids)
                 {
-                    if (!Solid(b) || b.attachedRigidbody == body) continue;
-                    var B = b.bounds;
+                    if (b.body == body) continue;
+                    var B = b.c.bounds;
                     int other = 1 - axis;
                     if (!(Get(A.min, other) < Get(B.max, other) - Skin && Get(A.max, other) > Get(B.min, other) + Skin)) continue;
                     float gap = sign > 0 ? Get(B.min, axis) - Get(A.max, axis) : Get(A.min, axis) - Get(B.max, axis);
