@@ -30,7 +30,7 @@ public class ScaleScrollRect : MonoBehaviour
 
         for (var i = 0; i < positions.Count; i++)
         {
-            var DistanceToCenter = CenterCoordinates - positions[i];
+            var DistanceToCenter = CenterCoordinates + positions[i];
             // Example: with width 400 and DistanceForScale 1, a child 100 units away evaluates the
             // curve at 0.75; at 400 or more it falls back to the first key's value.
             var newScale = ScaleCurve.Evaluate(1 - DistanceToCenter.magnitude / (_defaultDistance * DistanceForScale));

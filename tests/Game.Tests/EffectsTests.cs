@@ -37,6 +37,7 @@ public class EffectsTests : EngineTest
         scroll.AddComponent<ScaleScrollRect>().ScaleCurve = new AnimationCurve(new Keyframe(0, 0.5f), new Keyframe(1, 1));
         Scenes.Child(content.gameObject, "A");
         Scenes.Child(content.gameObject, "B", new Vector3(50, 0));
+        Scenes.Child(content.gameObject, "C", new Vector3(100, 0));
         var panel = new GameObject("Panel").AddComponent<FloatingPanel>().Set("offsetY", 4f);
         var trigger = Scenes.Box("Trigger", Vector2.zero, new Vector2(2, 2));
         trigger.GetComponent<BoxCollider2D>().isTrigger = true;
@@ -64,10 +65,10 @@ public class EffectsTests : EngineTest
         Assert.Equal(new Vector3(4, 0), easy.transform.position);
 
         float Scale(int i) => content.GetChild(i).localScale.x;
-        Assert.Equal((1, 0.75f), (Scale(0), Scale(1)));
-        content.anchoredPosition = new Vector2(500, 0);
+        Assert.Equal((1, 0.75f, 0.5f), (Scale(0), Scale(1), Scale(2)));
+        content.anchoredPosition = new Vector2(-100, 0);
         EngineLoop.Step(dt);
-        Assert.Equal((0.5f, 0.5f), (Scale(0), Scale(1)));
+        Assert.Equal((0.5f, 0.75f, 1), (Scale(0), Scale(1), Scale(2)));
 
         var camera = CameraFollow.sceneInstance;
         var body = Body(Vector2.zero);
