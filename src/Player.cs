@@ -24,6 +24,8 @@ public class Player: MonoBehaviour
 
     public float wallStickTime = .25f;
 
+    public float shockTime = .5f;
+
     private float timeToWallUnstick;
 
     private float velocityXSmoothing;
@@ -230,7 +232,14 @@ public class Player: MonoBehaviour
 
     public void Shock()
     {
+        fullControl = false;
+        CancelInvoke("ResetShock");
+        Invoke("ResetShock", shockTime);
+    }
 
+    void ResetShock()
+    {
+        fullControl = true;
     }
 
     public void ChangeState(PlayerState nextState, bool forcibly = false)

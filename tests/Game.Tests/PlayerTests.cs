@@ -177,9 +177,22 @@ public class PlayerTests : EngineTest
         var shield = CarryingTests.Shield(1.2f);
         CarryingTests.Tap("Hands");
         health.ApplyDamage(1, DamageType.Normal);
-        Assert.Equal(2, health.Health);
+        Assert.Equal((2, true), (health.Health, control.fullControl));
 
-        Object.Instantiate(Scenes.BuildMinePrefab(), new Vector2(-1.5f, 0.4f), Quaternion.identity);
+        CnInputManager.SetAxis("Horizontal", 1);
+        EngineLoop.Run(2f);
+        CnInputManager.SetButton("Jump", true);
+        EngineLoop.Run(0.8f);
+        CnInputManager.SetButton("Jump", false);
+        EngineLoop.Step(1f / 60);
+        health.ApplyDamage(1, DamageType.Energy);
+        CarryingTests.Tap("Jump");
+        Assert.Equal((PlayerState.Sliding, false), (control.state, control.fullControl));
+        EngineLoop.Run(control.shockTime);
+        Assert.True(control.fullControl);
+        CnInputManager.SetAxis("Horizontal", 0);
+
+        Object.Instantiate(Scenes.BuildMinePrefab(), player.transform.position + new Vector3(-1.5f, 0.4f), Quaternion.identity);
         EngineLoop.Run(1.2f);
         Assert.False(player);
         Assert.Null(shield.transform.parent);
