@@ -166,7 +166,7 @@ public class HazardTests : EngineTest
     [Fact]
     public void UpsideBomb_LinksItsBombsWithLasers()
     {
-        Player(0);
+        var player = Player(0, 100);
         var prefab = Scenes.Prefab("Upside Bomb");
         prefab.AddComponent<RayDetector>().Set("distance", 5f).Set("direction", Vector2.down).targetMask = Players;
         var link = Scenes.Prefab("Link");
@@ -189,7 +189,9 @@ public class HazardTests : EngineTest
         Assert.InRange(links.Length, 14, 16);
         Assert.Equal((Vector2)bombs[1].position, links[0].Start);
         Assert.Equal((Vector2)bombs[0].position, links[0].End);
+        player.transform.position = (links[0].Start + links[0].End) / 2 + Vector2.down * 0.9f;
         EngineLoop.Run(0.5f);
+        Assert.True(Health(player) < 100);
         Assert.Equal(EnemyState.Passive, bomb.currentState);
         Assert.InRange(bomb.bombs.GetParticles(bombs), 0, 2);
     }

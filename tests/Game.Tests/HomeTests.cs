@@ -38,15 +38,14 @@ public class HomeTests : EngineTest
     [Fact]
     public void Job5_Home()
     {
-        Data.settings.music = 0.25f;
-        Data.settings.sound = 0.5f;
+        SaveUtils.SaveJSON("game.json", "{'main': {'skinId': 1}, 'settings': {'music': 0.25, 'sound': 0.5}, 'levels': [], 'skins': [{'id': 0}, {'id': 1}]}");
         SceneManager.LoadScene("Home");
         var home = UnityEngine.Object.FindObjectOfType<HomeManager>();
         home.spawnPoint.position = new Vector3(3, 2);
         EngineLoop.Step(1f / 60);
 
         var player = OnlyPlayer();
-        Assert.Equal("Player Classic(Clone)", player.name);
+        Assert.Equal("Player Red(Clone)", player.name);
         Assert.Equal(3, player.transform.position.x, 2);
         Assert.InRange(player.transform.position.y, 1.9f, 2);
         Assert.Same(player.transform, CameraFollow.sceneInstance.target);
