@@ -1,7 +1,7 @@
 // Stand-in for the game engine's 2D physics (UnityEngine): box colliders as world-aligned boxes,
 // ray, line and circle queries, bodies that fall, move and stop against solid colliders one axis
-// at a time, and the trigger and collision messages after each step. Joints hold their settings
-// only.
+// at a time, and the trigger and collision messages after each step, between layers that the
+// layer collision rules let touch. Joints hold their settings only.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -162,6 +162,8 @@ namespace UnityEngine
         internal static readonly List<Rigidbody2D> bodies = new List<Rigidbody2D>();
         private static HashSet<(Collider2D, Collider2D)> triggers = new HashSet<(Collider2D, Collider2D)>();
         private static HashSet<(Collider2D, Collider2D)> touches = new HashSet<(Collider2D, Collider2D)>();
+        /// <summary>Per layer, the layers it does not touch (bit n for layer n).</summary>
+        private static readonly int[] ignoredLayers = new int[32];
 
         public static Vector2 gravity { get; set; } = new Vector2(0, -9.81f);
         public static bool queriesStartInColliders { get; set; } = true;
@@ -171,6 +173,15 @@ namespace UnityEngine
         {
             EngineLoop.PhysicsStep += Simulate;
         }
+
+        /// <summary>Colliders on the two layers pass through each other and get no messages.</summary>
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            foreach (var (a, b) in new[] { (layer1, layer2), (layer2, layer1) })
+                ignoredLayers[a] = ignore ? ignoredLayers[a] | 1 << b : ignoredLayers[a] & ~(1 << b);
+        }
+
+        private static bool Ignored(Collider2D a, Collider2D b) => (ignoredLayers[a.gameObject.layer] & 1 << b.gameObject.layer) != 0;
 
         private static IEnumerable<Collider2D> Queryable(int layerMask) => colliders.Where(c =>
             c.isActiveAndEnabled && (layerMask & (1 << c.gameObject.layer)) != 0 && (queriesHitTriggers || !c.isTrigger));
@@ -269,7 +280,7 @@ namespace UnityEngine
             SendContacts();
         }
 
-        /// <summary>Moves the body along one axis until its solid colliders meet another solid collider.</summary>
+        /// <summary>Moves the body along one axis until its solid colliders meet another solid collider they touch.</summary>
         private static void Move(Rigidbody2D body, (Collider2D c, Rigidbody2D body)[] solids, int axis, float delta)
         {
             if (delta == 0) return;
@@ -280,7 +291,7 @@ namespace UnityEngine
                 var A = a.c.bounds;
                 foreach (var b in solids)
                 {
-                    if (b.body == body) continue;
+                    if (b.body == body || Ignored(a.c, b.c)) continue;
                     var B = b.c.bounds;
                     int other = 1 - axis;
                     if (!(Get(A.min, other) < Get(B.max, other) - Skin && Get(A.max, other) > Get(B.min, other) + Skin)) continue;
@@ -319,7 +330,7 @@ namespace UnityEngine
                 {
                     if (b == a) continue;
                     var bodyB = b.attachedRigidbody;
-                    if (bodyB == bodyA || (bodyB != null && b.id < a.id)) continue;
+                    if (bodyB == bodyA || (bodyB != null && b.id < a.id) || Ignored(a, b)) continue;
                     var pair = a.id < b.id ? (a, b) : (b, a);
                     if (a.isTrigger || b.isTrigger)
                     {

@@ -165,4 +165,23 @@ public class EffectsTests : EngineTest
         Assert.Equal((7, 7, true, false), (parts.Count, rope.lineRenderer.positionCount, parts[0].isKinematic, parts[6].isKinematic));
         for (int i = 1; i < 7; i++) Assert.Same(parts[i - 1], parts[i].GetComponent<WheelJoint2D>().connectedBody);
     }
+
+    [Fact]
+    public void Coin_IsTakenByThePlayerOnly()
+    {
+        Scenes.Register();
+        Scenes.BuildSceneServices();
+        var listener = new GameObject().AddComponent<PlayerTests.Listener>();
+        Messenger.Register(Events.OnCoinCollected, listener.Hear);
+        Scenes.Box("Floor", new Vector2(0.5f, 0.5f), new Vector2(9, 1));
+        var coin = Object.Instantiate(Scenes.CoinPattern(1).pattern.prefab).GetComponentInChildren<Coin>();
+        var mine = Object.Instantiate(Scenes.BuildMinePrefab(), coin.transform.position, Quaternion.identity);
+        EngineLoop.Run(0.5f);
+        Assert.Equal((true, 0), (coin != null, listener.heard));
+        Assert.InRange(mine.transform.position.y, 1.3f, 1.5f);
+
+        Object.Instantiate(Scenes.BuildPlayerPrefab("Player"), new Vector3(0.5f, 1), Quaternion.identity);
+        EngineLoop.Run(0.2f);
+        Assert.Equal((true, 1), (coin == null, listener.heard));
+    }
 }
