@@ -42,10 +42,9 @@ public abstract class BulletTurret : MonoBehaviour
 
             // Fires only when the target is within half the attack cone of the gun's up axis, e.g.
             // under 15 degrees for the default 30.
-            if (bulletLauncher.isReady && Vector2.Angle(targetDirection, gun.TransformDirection(Vector3.up)) < maxAttackAngle / 2.0f)
+            if (!gunLocked && bulletLauncher.isReady && Vector2.Angle(targetDirection, gun.TransformDirection(Vector3.up)) < maxAttackAngle / 2.0f)
             {
-                // gunLocked stops rotation, but isReady alone gates repeated starts, so the
-                // launcher must stop reporting ready once launched.
+                // gunLocked stops rotation and, until the attack ends, further starts.
                 StartCoroutine("AttackIteration");
             }
         }

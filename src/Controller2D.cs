@@ -64,8 +64,8 @@ public class Controller2D : MonoBehaviour
         float boundsWidth = bounds.size.x;
         float boundsHeight = bounds.size.y;
 
-        horizontalRayCount = Mathf.RoundToInt(boundsHeight / dstBetweenRays);
-        verticalRayCount = Mathf.RoundToInt(boundsWidth / dstBetweenRays);
+        horizontalRayCount = Mathf.Max(2, Mathf.RoundToInt(boundsHeight / dstBetweenRays));
+        verticalRayCount = Mathf.Max(2, Mathf.RoundToInt(boundsWidth / dstBetweenRays));
 
         horizontalRaySpacing = bounds.size.y / (horizontalRayCount - 1);
         verticalRaySpacing = bounds.size.x / (verticalRayCount - 1);

@@ -9,6 +9,7 @@ public class EnemyHealth : MonoBehaviour, IHealth
     [SerializeField] private bool destoyOnDie = true;
 
     private int currentHealth;
+    private bool dead;
 
     void Start()
     {
@@ -19,8 +20,7 @@ public class EnemyHealth : MonoBehaviour, IHealth
 
     public void ApplyDamage(int damage, DamageType damageType)
     {
-        // Damage is not clamped; health may go negative, and each further hit at or below zero
-        // calls Die again.
+        // Damage is not clamped; health may go negative, but Die runs only once.
         currentHealth -= damage;
 
         if (currentHealth <= 0)
@@ -31,6 +31,8 @@ public class EnemyHealth : MonoBehaviour, IHealth
 
     public void Die()
     {
+        if (dead) return;
+        dead = true;
         OnDie();
         SceneSingleton<CameraFollow>.sceneInstance.Shake(0.75f);
         SceneSingleton<SceneEffects>.sceneInstance.PlayBigExplosion(transform.position);

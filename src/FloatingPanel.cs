@@ -13,6 +13,7 @@ public class FloatingPanel : MonoBehaviour
 
     private Vector3 lastOffset;
     private Transform lastTarget;
+    private Sequence sequence;
 
     private void Start()
     {
@@ -23,34 +24,38 @@ public class FloatingPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// The camera's current target and offset are saved here and restored in Hide, so two Show
-    /// calls without a Hide overwrite the saved values with the panel's own.
+    /// The camera's current target and offset are saved here and restored in Hide; a second Show
+    /// without a Hide keeps the values saved by the first.
     /// </summary>
     public void Show()
     {
         OnShow();
 
         gameObject.SetActive(true);
-        DOTween.Sequence()
+        sequence?.Kill();
+        sequence = DOTween.Sequence()
             .Append(transform.DOScale(Vector3.one, .15f))
             .AppendCallback(() => { OnShowed(); });
 
-        lastTarget = CameraFollow.sceneInstance.target;
+        if (CameraFollow.sceneInstance.target != transform)
+        {
+            lastTarget = CameraFollow.sceneInstance.target;
+            lastOffset = CameraFollow.sceneInstance.offset;
+        }
         CameraFollow.sceneInstance.SetTarget(transform);
-
-        lastOffset = CameraFollow.sceneInstance.offset;
         CameraFollow.sceneInstance.offset.y = offsetY;
     }
 
     /// <summary>
     /// The camera is restored immediately, while deactivation waits for the 0.15 s shrink to
-    /// finish.
+    /// finish, unless a Show comes first.
     /// </summary>
     public void Hide()
     {
         OnHide();
 
-        DOTween.Sequence()
+        sequence?.Kill();
+        sequence = DOTween.Sequence()
             .Append(transform.DOScale(Vector3.zero, .15f))
             .AppendCallback(() =>
             {

@@ -36,11 +36,11 @@ public static class GizmosUtils
 			GUI.Label(new Rect(labelSize.x - (text.Length * 4), labelSize.y + yOffset, text.Length * 10, 100), text);
 		}
         
-		GUI.skin = restoreSkin;
 		if (GUI.skin != null)
 		{
 			GUI.skin.GetStyle("Label").normal.textColor = restoreColor;
 		}
+		GUI.skin = restoreSkin;
 #endif
 	}
 

@@ -49,7 +49,7 @@ public class LauncherTurret : Enemy
 
 			// With maxAttackAngle 30 the gun fires once the target is less than 15 degrees off its
 			// up axis.
-			if(bulletLauncher.isReady && Vector2.Angle(direction, gun.TransformDirection(Vector3.up)) < maxAttackAngle/2)
+			if(!gunLocked && bulletLauncher.isReady && Vector2.Angle(direction, gun.TransformDirection(Vector3.up)) < maxAttackAngle/2)
 			{
 				StartCoroutine("AttackIteration");
 			}

@@ -62,7 +62,7 @@ public class MissileSlider : Enemy
 			SetHorizontalVelocity(CalculateVelocity());
 		}
 
-		if(fieldDetector.detected && bulletLauncher.isReady)
+		if(canMove && fieldDetector.detected && bulletLauncher.isReady)
 		{
 			StartCoroutine("AttackIteration");   
 		}

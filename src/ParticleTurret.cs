@@ -50,7 +50,7 @@ public class ParticleTurret : MonoBehaviour
 				gun.rotation = Quaternion.RotateTowards(gun.rotation, targetDirection, rotationSpeed * Time.deltaTime);  
 			}
 
-			if(particleLauncher.isReady && Vector2.Angle(direction, gun.TransformDirection(Vector3.up)) < maxAttackAngle/2)
+			if(!gunLocked && particleLauncher.isReady && Vector2.Angle(direction, gun.TransformDirection(Vector3.up)) < maxAttackAngle/2)
 			{
 				StartCoroutine("AttackIteration");
 			}

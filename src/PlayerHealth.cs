@@ -7,6 +7,7 @@ public class PlayerHealth : MonoBehaviour, IHealth
     [SerializeField] private int maxHealth;
 
     private int currentHealth;
+    private bool dead;
 
     private Player player;
 
@@ -45,6 +46,8 @@ public class PlayerHealth : MonoBehaviour, IHealth
 
     public void Die()
     {
+        if (dead) return;
+        dead = true;
         Messenger.Invoke(Events.OnPlayerDied);
         OnDie();
         Destroy(gameObject);

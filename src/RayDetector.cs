@@ -29,6 +29,6 @@ public class RayDetector : DetectorBase
     void OnDrawGizmosSelected()
     {
         Gizmos.color = Color.cyan;
-        Gizmos.DrawRay(transform.position, transform.TransformVector(direction) * distance);
+        Gizmos.DrawRay(transform.position, transform.TransformVector(direction).normalized * distance);
     }
 }

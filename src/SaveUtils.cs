@@ -1,4 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 
@@ -25,6 +29,7 @@ public static class SaveUtils
             using (FileStream fileStream = File.Open(fullPath, FileMode.Open))
             {
                 BinaryFormatter bf = new BinaryFormatter();
+                bf.Binder = new SavedTypesBinder(typeof(T));
                 loadedObject = (T) bf.Deserialize(fileStream);
             }
         }
@@ -52,5 +57,47 @@ public static class SaveUtils
     {
         string fullPath = Path.Combine(Application.persistentDataPath, fileName);
         File.Delete(fullPath);
+    }
+
+    /// <summary>
+    /// Lets a save hold only the loaded type and what its serialized fields hold, so a replaced
+    /// file cannot make the formatter build objects of any other type.
+    /// </summary>
+    private class SavedTypesBinder : SerializationBinder
+    {
+        private readonly HashSet<Type> types = new HashSet<Type>();
+
+        public SavedTypesBinder(Type type)
+        {
+            Add(type);
+        }
+
+        private void Add(Type type)
+        {
+            if (type == null || !types.Add(type)) return;
+
+            Add(type.GetElementType());
+            foreach (Type argument in type.GetGenericArguments()) Add(argument);
+
+            for (Type declaring = type; declaring != null; declaring = declaring.BaseType)
+            {
+                foreach (FieldInfo field in declaring.GetFields(BindingFlags.Instance | BindingFlags.Public |
+                                                                BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!field.IsNotSerialized) Add(field.FieldType);
+                }
+            }
+        }
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Type.GetType(typeName + ", " + assemblyName);
+            if (type == null || !types.Contains(type))
+            {
+                throw new SerializationException("A save cannot hold " + typeName);
+            }
+
+            return type;
+        }
     }
 }

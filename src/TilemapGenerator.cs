@@ -78,6 +78,7 @@ public class TilemapGenerator : Generator
 
         DrawPatternsOnMapArea(mapCleaners);
         DrawPatternsOnChunkArea(chunkEnemies);
+        DrawPatternsOnRoomArea(roomEnemies);
 
         // Rects placed by room environment are collected here so that chunk environment and coins
         // avoid overlapping them.

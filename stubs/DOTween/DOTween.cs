@@ -1,6 +1,6 @@
 // Stand-in for the DOTween plug-in (DG.Tweening): scale and rotate-by tweens and sequences of
-// tweens and callbacks, with loops, easing and unscaled updates. A hidden object kept across
-// scenes advances them every frame.
+// tweens and callbacks, with loops, easing, unscaled updates and kills. A hidden object kept
+// across scenes advances them every frame.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -158,6 +158,15 @@ namespace DG.Tweening
         {
             tween.unscaled = isIndependentUpdate;
             return tween;
+        }
+    }
+
+    public static class TweenExtensions
+    {
+        /// <summary>Stops the tween where it is; its remaining steps and callbacks never run.</summary>
+        public static void Kill(this Tween tween)
+        {
+            DOTween.running.Remove(tween);
         }
     }
 

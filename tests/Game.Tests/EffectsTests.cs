@@ -75,9 +75,19 @@ public class EffectsTests : EngineTest
         camera.SetTarget(body.transform);
         EngineLoop.Run(0.3f);
         Assert.Equal((Vector3.one, panel.transform, 4f), (panel.transform.localScale, camera.target, camera.offset.y));
+        var other = Body(new Vector2(0.5f, 0.5f));
+        EngineLoop.Step(dt);
+        other.transform.position = new Vector3(-5, 0);
         body.transform.position = new Vector3(5, 0);
         EngineLoop.Run(0.3f);
         Assert.Equal((body.transform, 1f, false), (camera.target, camera.offset.y, panel.gameObject.activeSelf));
+        foreach (var x in new[] { 0, 5, 0 })
+        {
+            body.transform.position = new Vector3(x, 0);
+            EngineLoop.Step(0.05f);
+        }
+        EngineLoop.Run(0.3f);
+        Assert.True(panel.gameObject.activeSelf);
 
         Time.timeScale = 0;
         float before = spinner.eulerAngles.z;

@@ -146,7 +146,10 @@ public class EnemyTests : EngineTest
         Assert.False(pillow.enabled);
         EngineLoop.Run(0.5f);
         Assert.Same(player.transform, Object.FindObjectOfType<HomingMissile>().target);
-        EngineLoop.Run(1);
+        player.transform.position = new Vector3(9, 1);
+        EngineLoop.Run(0.2f);
+        Assert.False(pillow.enabled);
+        EngineLoop.Run(0.8f);
         Assert.True(pillow.enabled);
         Assert.Equal(2, player.GetComponent<PlayerHealth>().Health);
         player.transform.position = new Vector3(0, 10);
@@ -237,5 +240,13 @@ public class EnemyTests : EngineTest
         EngineLoop.Run(0.3f);
         Assert.Equal(Color.green, Light(turret));
         Assert.NotEqual(aim, Gun(turret).rotation);
+
+        player.transform.position = new Vector3(0, 3);
+        EngineLoop.Run(0.55f);
+        player.transform.position = new Vector3(0, 20);
+        EngineLoop.Step(0.02f);
+        aim = Gun(turret).rotation;
+        EngineLoop.Run(0.2f);
+        Assert.Equal(aim, Gun(turret).rotation);
     }
 }

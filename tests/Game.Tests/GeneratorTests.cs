@@ -84,7 +84,14 @@ public class GeneratorTests : EngineTest
 
         string tiles = Tiles(map);
         Assert.Equal(tiles, Tiles(Map(5)));
-        Assert.NotEqual(tiles, Tiles(Map(6)));
+        Assert.NotEqual(tiles, Tiles(map = Map(6)));
+
+        int mines = Object.FindObjectsOfType<ExplodingMine>().Length;
+        map.chunkEnemies = new ChunkPattern[0];
+        map.roomEnemies = new[] { Scenes.MinePattern(1) };
+        map.roomEnemies[0].expand = 1;
+        map.FullGanerateMap();
+        Assert.True(Object.FindObjectsOfType<ExplodingMine>().Length > mines);
     }
 
     [Fact]

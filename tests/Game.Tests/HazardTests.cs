@@ -152,7 +152,7 @@ public class HazardTests : EngineTest
         EngineLoop.Step(1f / 60);
         box.ApplyDamage(1, DamageType.Normal);
         box.ApplyDamage(1, DamageType.Normal);
-        Assert.Equal(2, Count("Big Explosion(Clone)"));
+        Assert.Equal(1, Count("Big Explosion(Clone)"));
         Assert.False(box.GetComponent<BoxCollider2D>().enabled);
         EngineLoop.Run(0.9f);
         Assert.Equal(10, Health(player));

@@ -51,6 +51,11 @@ public class PlayerTests : EngineTest
         Assert.True(body.velocity.x < 0);
         Assert.True(player.transform.position.x < 5.3f);
         CnInputManager.SetAxis("Horizontal", 0);
+
+        var small = Scenes.Box("Small", new Vector2(-3, 0.125f), new Vector2(0.25f, 0.25f), Scenes.PlayerLayer).AddComponent<Controller2D>();
+        small.collisionMask = Scenes.Mask(Scenes.GroundLayer);
+        EngineLoop.Step(1f / 60);
+        Assert.True(small.collisions.below);
     }
 
     private float Peak()
@@ -192,7 +197,8 @@ public class PlayerTests : EngineTest
         Assert.True(control.fullControl);
         CnInputManager.SetAxis("Horizontal", 0);
 
-        Object.Instantiate(Scenes.BuildMinePrefab(), player.transform.position + new Vector3(-1.5f, 0.4f), Quaternion.identity);
+        for (int i = 0; i < 2; i++)
+            Object.Instantiate(Scenes.BuildMinePrefab(), player.transform.position + new Vector3(-1.5f, 0.4f), Quaternion.identity);
         EngineLoop.Run(1.2f);
         Assert.False(player);
         Assert.Null(shield.transform.parent);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using UnityEngine;
 using Xunit;
 
@@ -29,6 +30,8 @@ public class SaveTests : EngineTest
 
         SaveUtils.Save("skins.bin", new List<SkinData> { new SkinData { id = 4 } });
         Assert.Equal(4, SaveUtils.Load<List<SkinData>>("skins.bin", null)[0].id);
+        SaveUtils.Save("skins.bin", new List<LevelData> { new LevelData { id = 4 } });
+        Assert.Throws<SerializationException>(() => SaveUtils.Load<List<SkinData>>("skins.bin", null));
         SaveUtils.Delete("skins.bin");
         Assert.Null(SaveUtils.Load<List<SkinData>>("skins.bin", null));
 
